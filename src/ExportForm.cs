@@ -429,6 +429,7 @@ public sealed partial class ExportForm : Form
     {
         this.progressBar1.Value = 0;
         this.progressBar1.Maximum = this.messages.Count;
+        this.progressBar1.Step = 1;
     }
 
     private void FinishProgress()
@@ -445,5 +446,9 @@ public sealed partial class ExportForm : Form
     {
         public ExportForm parent;
         public MapiMessage message;
+        public void UpdateStatus()
+        {
+            parent.lblStatusValue.Text = ResourceStrings.DecodeString(2082527932) + message.Subject + ResourceStrings.DecodeString(2082527984);
+        }
     }
 }

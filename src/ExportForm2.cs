@@ -41,6 +41,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
     private TreeView folderTree = new TreeView();
     private bool hasCheckedNode = false;
     private int splitPartCount = 0;
+    private PersonalStorage outputStorage;
     public bool IsCancelled = false;
     /// <summary>
     /// Besides the characters Windows forbids in file names, brackets, caret, backtick and tilde
@@ -204,6 +205,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                 using (PersonalStorage mergedStorage = PersonalStorage.Create(this.outputPath + ResourceStrings.DecodeString(2082527450) + System.DateTime.Now.ToLongTimeString().Replace(ResourceStrings.DecodeString(2082528036), string.Empty).Replace(ResourceStrings.DecodeString(2082528044), string.Empty) + ResourceStrings.DecodeString(2082533012), Aspose.Email.Outlook.Pst.FileFormatVersion.Unicode))
                 {
                     mergedStorage.Store.ChangeDisplayName(ResourceStrings.DecodeString(2082527473));
+                    outputStorage = mergedStorage;
                     long totalSize = 0;
                     foreach (System.Windows.Forms.TreeNode storeNode in folderTree.Nodes[0].Nodes)
                     {
@@ -296,6 +298,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                         using (PersonalStorage storeCopy = PersonalStorage.Create(this.outputPath + ResourceStrings.DecodeString(2082528044) + Path.GetFileNameWithoutExtension(context.Node.Name) + ResourceStrings.DecodeString(2082527560) + System.DateTime.Now.ToLongTimeString().Replace(ResourceStrings.DecodeString(2082528036), string.Empty).Replace(ResourceStrings.DecodeString(2082528044), string.Empty) + ResourceStrings.DecodeString(2082533012), Aspose.Email.Outlook.Pst.FileFormatVersion.Unicode))
                         {
                             storeCopy.Store.ChangeDisplayName(Path.GetFileNameWithoutExtension(context.Node.Name));
+                            outputStorage = storeCopy;
                             long storeSize = 0;
                             using (PersonalStorage sourceStorage = PersonalStorage.FromFile(context.Node.Name))
                             {
@@ -1698,49 +1701,49 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                 // matched exactly at 1543 is never tested with Contains.
                 if (folderName == ResourceStrings.DecodeString(2082528898))
                 {
-                    targetFolder = storage.RootFolder.GetSubFolder(folderName);
+                    targetFolder = outputStorage.RootFolder.GetSubFolder(folderName);
                 }
                 else
                 {
                     if (folderName == ResourceStrings.DecodeString(2082529284) || folderName == ResourceStrings.DecodeString(2082528740))
                     {
-                        targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529284), Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
+                        targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529284), Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
                     }
                     else
                     {
                         if (folderName == ResourceStrings.DecodeString(2082529318))
                         {
-                            targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529318), Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
+                            targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529318), Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
                         }
                         else
                         {
                             if (folderName.Contains(ResourceStrings.DecodeString(2082529301)))
                             {
-                                targetFolder = storage.CreatePredefinedFolder(folderName, Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
+                                targetFolder = outputStorage.CreatePredefinedFolder(folderName, Aspose.Email.Outlook.Pst.StandardIpmFolder.Appointments);
                             }
                             else
                             {
                                 if (folderName.Contains(ResourceStrings.DecodeString(2082530067)))
                                 {
-                                    targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082530067), Aspose.Email.Outlook.Pst.StandardIpmFolder.Contacts);
+                                    targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082530067), Aspose.Email.Outlook.Pst.StandardIpmFolder.Contacts);
                                 }
                                 else
                                 {
                                     if (folderName.Contains(ResourceStrings.DecodeString(2082529455)))
                                     {
-                                        targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529455), Aspose.Email.Outlook.Pst.StandardIpmFolder.Journal);
+                                        targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529455), Aspose.Email.Outlook.Pst.StandardIpmFolder.Journal);
                                     }
                                     else
                                     {
                                         if (folderName.Contains(ResourceStrings.DecodeString(2082529513)))
                                         {
-                                            targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529513), Aspose.Email.Outlook.Pst.StandardIpmFolder.Notes);
+                                            targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529513), Aspose.Email.Outlook.Pst.StandardIpmFolder.Notes);
                                         }
                                         else
                                         {
                                             if (folderName.Contains(ResourceStrings.DecodeString(2082529639)))
                                             {
-                                                targetFolder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529639), Aspose.Email.Outlook.Pst.StandardIpmFolder.Tasks);
+                                                targetFolder = outputStorage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082529639), Aspose.Email.Outlook.Pst.StandardIpmFolder.Tasks);
                                             }
                                             else
                                             {
@@ -2843,5 +2846,11 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         /// </summary>
         public System.Windows.Forms.TreeNode Node;
         public ExportForm2 Form;
+        public void ShowSplitStatus()
+        {
+            Form.statusLabel.Text = ResourceStrings.DecodeString(2082525976) + Node.Text;
+            Form.progressBar.Value = 0;
+            Form.progressBar.Maximum = Form.splitPartCount;
+        }
     }
 }

@@ -41,6 +41,32 @@ internal static class Harness
         }
     }
 
+    /// <summary>Shows the dialog and runs each step on its UI thread, one every tick of the given
+    /// interval, the last step again until the dialog closes.</summary>
+    public static DialogResult Drive(string[] args, int interval, params Action<Form>[] steps)
+    {
+        using (Form dialog = Program.CreateDialog(args))
+        using (Timer timer = new Timer { Interval = interval })
+        {
+            int next = 0;
+            // Queued rather than run inside the tick, so that ticks go on while a step shows a message box.
+            timer.Tick += (sender, e) => dialog.BeginInvoke(steps[Math.Min(next++, steps.Length - 1)], dialog);
+            dialog.Shown += (sender, e) => timer.Start();
+            return dialog.ShowDialog();
+        }
+    }
+
+    public static void Click(Form dialog, int buttonNameId)
+    {
+        ((Button)dialog.Controls[ResourceStrings.DecodeString(buttonNameId)]).PerformClick();
+    }
+
+    /// <summary>A store with enough folders to keep the worker busy for a while.</summary>
+    public static string BusyStore()
+    {
+        return WriteStore(NewFolder(), "busy", string.Concat(Enumerable.Range(1, 200).Select(i => "<folder DisplayName=\"F" + i + "\">" + Items(25) + "</folder>")));
+    }
+
     public static PersonalStorage OpenSingleStore(string folder)
     {
         return PersonalStorage.FromFile(Directory.GetFiles(folder).Single());

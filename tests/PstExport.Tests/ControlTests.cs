@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+public class ControlTests
+{
+    private const int PauseButton = 2082525831;
+    private const int CancelButton = 2082526019;
+
+    [Fact]
+    public void PauseSuspendsTheWorkerCancelWhilePausedDoesNothingAndASecondClickResumes()
+    {
+        string output = Harness.NewFolder();
+        string log = Harness.NewFolder();
+        string caption = null;
+        ProgressBar bar = null;
+        int valueWhenPaused = -1;
+        int valueLater = -2;
+        DialogResult resultAfterCancel = DialogResult.Retry;
+
+        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + output, "log=" + log, Harness.BusyStore() }, 300,
+            dialog => { Harness.Click(dialog, PauseButton); caption = dialog.Controls[ResourceStrings.DecodeString(PauseButton)].Text; },
+            dialog => { bar = dialog.Controls.OfType<ProgressBar>().Single(); valueWhenPaused = bar.Value; },
+            dialog => { valueLater = bar.Value; Harness.Click(dialog, CancelButton); resultAfterCancel = dialog.DialogResult; },
+            dialog => Harness.Click(dialog, PauseButton),
+            dialog => { });
+
+        Assert.Equal(ResourceStrings.DecodeString(2082525918), caption);
+        Assert.Equal(valueWhenPaused, valueLater);
+        Assert.Equal(DialogResult.None, resultAfterCancel);
+        Assert.Equal(DialogResult.OK, result);
+        string logText = File.ReadAllText(Directory.GetFiles(log).Single());
+        Assert.Contains(ResourceStrings.DecodeString(2082525895), logText);
+        Assert.Contains(ResourceStrings.DecodeString(2082525921), logText);
+    }
+
+    [Fact]
+    public void CancelWhileTheWorkerRunsAbortsLogsAndClosesWithAbort()
+    {
+        string log = Harness.NewFolder();
+
+        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + Harness.NewFolder(), "log=" + log, Harness.BusyStore() }, 10,
+            dialog => Harness.Click(dialog, CancelButton));
+
+        Assert.Equal(DialogResult.Abort, result);
+        string logText = File.ReadAllText(Directory.GetFiles(log).Single());
+        Assert.Contains(ResourceStrings.DecodeString(2082525724), logText);
+        Assert.DoesNotContain(ResourceStrings.DecodeString(2082527497), logText);
+    }
+
+    [Fact]
+    public void CancelOfTheMessagesDialogAbortsTellsAndCloses()
+    {
+        string output = Harness.NewFolder();
+        bool told = false;
+
+        DialogResult result = Harness.Drive(new[] { "messages=1", "format=2082521805", "out=" + output, Harness.BusyStore() }, 100,
+            dialog => Harness.Click(dialog, CancelButton),
+            dialog =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(form => form != dialog).ToList())
+                {
+                    told = true;
+                    box.Close();
+                }
+            });
+
+        Assert.True(told);
+        Assert.NotEqual(DialogResult.OK, result);
+    }
+}

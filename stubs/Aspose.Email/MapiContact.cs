@@ -2,6 +2,7 @@
 // project reads, filled from the storage item's attributes. Only the members the project calls.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Aspose.Email.Outlook
 {
@@ -33,14 +34,36 @@ namespace Aspose.Email.Outlook
 
         public string Categories { get; set; }
 
+        /// <summary>Writes a vCard 3.0 file.</summary>
         public void Save(string fileName, ContactSaveFormat format)
         {
-            throw new NotSupportedException("Contact files are not part of this stand-in yet.");
+            WriteContentLines(fileName, new[]
+            {
+                "BEGIN:VCARD", "VERSION:3.0", "FN:" + Escape(NameInfo.DisplayName),
+                "N:" + string.Join(";", new[] { NameInfo.Surname, NameInfo.GivenName, NameInfo.MiddleName, string.Empty, string.Empty }.Select(Escape)),
+                "TITLE:" + Escape(ProfessionalInfo.Title), "ROLE:" + Escape(ProfessionalInfo.Profession),
+                "ORG:" + (Companies == null ? string.Empty : Escape(Companies) + ";" + Escape(ProfessionalInfo.DepartmentName)),
+                "EMAIL;TYPE=INTERNET,PREF:" + Escape(ElectronicAddresses.Email1.EmailAddress), "EMAIL;TYPE=INTERNET:" + Escape(ElectronicAddresses.Email2.EmailAddress),
+                "EMAIL;TYPE=INTERNET:" + Escape(ElectronicAddresses.Email3.EmailAddress),
+                "TEL;TYPE=PREF:" + Escape(Telephones.PrimaryTelephoneNumber), "TEL;TYPE=HOME:" + Escape(Telephones.HomeTelephoneNumber),
+                "TEL;TYPE=WORK:" + Escape(Telephones.BusinessTelephoneNumber), "TEL;TYPE=CAR:" + Escape(Telephones.CarTelephoneNumber),
+                "TEL;TYPE=PAGER:" + Escape(Telephones.PagerTelephoneNumber), "TEL;TYPE=WORK,FAX:" + Escape(ElectronicAddresses.BusinessFax.FaxNumber),
+                Address("HOME", PhysicalAddresses.HomeAddress), Address("WORK", PhysicalAddresses.WorkAddress), Address("OTHER", PhysicalAddresses.OtherAddress),
+                "BDAY:" + (Events.Birthday == default(DateTime) ? string.Empty : Events.Birthday.ToString("yyyy-MM-dd")),
+                "URL:" + Escape(PersonalInfo.BusinessHomePage), "CATEGORIES:" + Escape(Categories), "NOTE:" + Escape(Body),
+                "END:VCARD",
+            });
         }
 
         public void Save(Stream stream, ContactSaveFormat format)
         {
-            throw new NotSupportedException("Contact files are not part of this stand-in yet.");
+            SaveMsg(stream, NameInfo.DisplayName ?? Subject, Body);
+        }
+
+        private static string Address(string type, ContactPhysicalAddress address)
+        {
+            string[] parts = { address.PostOfficeBox, string.Empty, address.Street, address.City, address.StateOrProvince, address.PostalCode, address.Country ?? address.CountryCode };
+            return "ADR;TYPE=" + type + ":" + (parts.All(string.IsNullOrEmpty) ? string.Empty : string.Join(";", parts.Select(Escape)));
         }
     }
 

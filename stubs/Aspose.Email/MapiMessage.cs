@@ -1,8 +1,11 @@
 // Stand-in for Aspose.Email's MAPI item types (Aspose.Email.Outlook): a message is one <item>
 // element of the storage file, read through its attributes. Only the members the project calls.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Xml.Linq;
 using Aspose.Email.Mail;
 
@@ -30,7 +33,23 @@ namespace Aspose.Email.Outlook
 
         public MailMessage ToMailMessage(MailConversionOptions options)
         {
-            throw new NotSupportedException("Message conversion is not part of this stand-in yet.");
+            MimeKit.MimeMessage mime = new MimeKit.MimeMessage();
+            if (SentRepresentingName != null || Read("SenderEmailAddress").Length > 0)
+            {
+                mime.From.Add(new MimeKit.MailboxAddress(SentRepresentingName, Read("SenderEmailAddress")));
+            }
+            MimeKit.InternetAddressList recipients;
+            if (MimeKit.InternetAddressList.TryParse(Read("DisplayTo"), out recipients))
+            {
+                mime.To.AddRange(recipients);
+            }
+            mime.Subject = Subject;
+            if (DeliveryTime != DateTime.MinValue)
+            {
+                mime.Date = DeliveryTime;
+            }
+            mime.Body = new MimeKit.TextPart("plain") { Text = Read("Body") };
+            return new MailMessage(mime);
         }
 
         /// <summary>The item as the type of its message class.</summary>
@@ -79,6 +98,34 @@ namespace Aspose.Email.Outlook
 
         public string Body { get; set; }
 
+        /// <summary>An Outlook MSG file of the item through MsgKit: the item as a message, its
+        /// subject and body kept.</summary>
+        internal static void SaveMsg(Stream stream, string subject, string body)
+        {
+            new MailMessage { Subject = subject, Body = body }.WriteMsg(stream);
+        }
+
+        /// <summary>Writes text content lines as iCalendar and vCard files want them: CRLF, lines
+        /// folded after 75 characters, empty values left out.</summary>
+        internal static void WriteContentLines(string fileName, IEnumerable<string> lines)
+        {
+            StringBuilder text = new StringBuilder();
+            foreach (string line in lines.Where(line => !line.EndsWith(":")))
+            {
+                for (int start = 0; start < line.Length; start += 74)
+                {
+                    text.Append(start == 0 ? string.Empty : " ").Append(line.Substring(start, Math.Min(74, line.Length - start))).Append("\r\n");
+                }
+            }
+            File.WriteAllText(fileName, text.ToString(), new UTF8Encoding(false));
+        }
+
+        /// <summary>A value escaped for a content line.</summary>
+        internal static string Escape(string value)
+        {
+            return (value ?? string.Empty).Replace("\\", "\\\\").Replace(";", "\\;").Replace(",", "\\,").Replace("\r\n", "\\n").Replace("\n", "\\n");
+        }
+
         internal void Set(string path, string value)
         {
             object target = this;
@@ -103,14 +150,23 @@ namespace Aspose.Email.Outlook
 
         public string Location { get; set; }
 
+        /// <summary>Writes an iCalendar file with one VEVENT.</summary>
         public void Save(string fileName, AppointmentSaveFormat format)
         {
-            throw new NotSupportedException("Calendar files are not part of this stand-in yet.");
+            const string Stamp = "yyyyMMdd'T'HHmmss";
+            WriteContentLines(fileName, new[]
+            {
+                "BEGIN:VCALENDAR", "VERSION:2.0", "PRODID:-//PstExport//Aspose.Email stand-in//EN", "BEGIN:VEVENT",
+                "UID:" + Guid.NewGuid(), "DTSTAMP:" + DateTime.UtcNow.ToString(Stamp) + "Z",
+                "DTSTART:" + StartDate.ToString(Stamp), "DTEND:" + EndDate.ToString(Stamp),
+                "SUMMARY:" + Escape(Subject), "LOCATION:" + Escape(Location), "DESCRIPTION:" + Escape(Body),
+                "END:VEVENT", "END:VCALENDAR",
+            });
         }
 
         public void Save(Stream stream, AppointmentSaveFormat format)
         {
-            throw new NotSupportedException("Calendar files are not part of this stand-in yet.");
+            SaveMsg(stream, Subject, Body);
         }
     }
 
@@ -118,7 +174,7 @@ namespace Aspose.Email.Outlook
     {
         public void Save(Stream stream)
         {
-            throw new NotSupportedException("Journal files are not part of this stand-in yet.");
+            SaveMsg(stream, Subject, Body);
         }
     }
 
@@ -126,7 +182,7 @@ namespace Aspose.Email.Outlook
     {
         public void Save(Stream stream, NoteSaveFormat format)
         {
-            throw new NotSupportedException("Note files are not part of this stand-in yet.");
+            SaveMsg(stream, Subject, Body);
         }
     }
 }

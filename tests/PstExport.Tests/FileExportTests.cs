@@ -8,9 +8,7 @@ using Xunit;
 
 public class FileExportTests
 {
-    private static readonly string Separator = ResourceStrings.DecodeString(2082528044);
-
-    private static string Inbox(string output) => Path.Combine(output, Separator + "sample" + Separator + "Inbox" + Separator);
+    private static string Inbox(string output) => Path.Combine(output, Harness.Separator + "sample" + Harness.Separator + "Inbox" + Harness.Separator);
 
     [Theory]
     [InlineData(2082522078, 2082536039)]
@@ -94,7 +92,7 @@ public class FileExportTests
 
         string eml = ResourceStrings.DecodeString(2082536039);
         Assert.True(Directory.Exists(Inbox(output) + "Projects"));
-        Assert.True(File.Exists(Inbox(output) + "Projects" + Separator + "Project kickoff" + eml));
+        Assert.True(File.Exists(Inbox(output) + "Projects" + Harness.Separator + "Project kickoff" + eml));
         Assert.True(File.Exists(Inbox(output) + "Invoice 2024-17- due -Ma" + eml));
         Assert.True(File.Exists(Inbox(output) + ResourceStrings.DecodeString(2082530789) + eml));
         Assert.Equal(new[] { "Notes of Monday's meeting.", "Notes of Tuesday's meeting." },

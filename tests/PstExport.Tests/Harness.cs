@@ -10,6 +10,9 @@ using Xunit;
 /// <summary>Runs a job the way the start does, on stores and folders that each test makes.</summary>
 internal static class Harness
 {
+    /// <summary>The placeholder that the dialogs put where the program had a directory separator.</summary>
+    public static readonly string Separator = ResourceStrings.DecodeString(2082528044);
+
     public static string Sample => Path.Combine(RepositoryRoot(), "stubs", "sample.pst");
 
     public static string NewFolder()

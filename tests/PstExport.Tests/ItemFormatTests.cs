@@ -8,8 +8,6 @@ using Xunit;
 
 public class ItemFormatTests
 {
-    private static readonly string Separator = ResourceStrings.DecodeString(2082528044);
-
     private static string[] Files(string output, int extension) => Directory.GetFiles(output).Where(file => file.EndsWith(ResourceStrings.DecodeString(extension))).OrderBy(file => file).ToArray();
 
     [Fact]
@@ -93,13 +91,13 @@ public class ItemFormatTests
         Harness.Run("format=2082522052", "out=" + output, store);
 
         string mbox = ResourceStrings.DecodeString(2082527493);
-        string storeFolder = Path.Combine(output, Separator + "kinds");
-        Assert.Equal(2, Regex.Matches(File.ReadAllText(storeFolder + Separator + "Mail" + mbox), "^From ", RegexOptions.Multiline).Count);
-        string children = storeFolder + Separator + "Mail" + ResourceStrings.DecodeString(2082528640);
+        string storeFolder = Path.Combine(output, Harness.Separator + "kinds");
+        Assert.Equal(2, Regex.Matches(File.ReadAllText(storeFolder + Harness.Separator + "Mail" + mbox), "^From ", RegexOptions.Multiline).Count);
+        string children = storeFolder + Harness.Separator + "Mail" + ResourceStrings.DecodeString(2082528640);
         Assert.True(Directory.Exists(children));
-        Assert.True(File.Exists(children + Separator + "Child" + mbox));
+        Assert.True(File.Exists(children + Harness.Separator + "Child" + mbox));
         Assert.Equal(2, Files(output, 2082536180).Length);
-        Assert.True(File.Exists(storeFolder + ResourceStrings.DecodeString(2082528926) + Separator + "Ann" + ResourceStrings.DecodeString(2082528941)));
+        Assert.True(File.Exists(storeFolder + ResourceStrings.DecodeString(2082528926) + Harness.Separator + "Ann" + ResourceStrings.DecodeString(2082528941)));
     }
 
     [Fact]
@@ -110,7 +108,7 @@ public class ItemFormatTests
         DialogResult result = Harness.Run("messages=1", "format=2082522111", "naming=2082522329", "out=" + output, "folders=Sent Items", Harness.Sample);
 
         Assert.Equal(DialogResult.OK, result);
-        string page = Path.Combine(output, Separator + "Re- Lunch on Friday-" + ResourceStrings.DecodeString(2082531295));
+        string page = Path.Combine(output, Harness.Separator + "Re- Lunch on Friday-" + ResourceStrings.DecodeString(2082531295));
         Assert.Contains("<title>Re: Lunch on Friday?</title>", File.ReadAllText(page));
     }
 }

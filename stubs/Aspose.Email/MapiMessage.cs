@@ -43,13 +43,12 @@ namespace Aspose.Email.Outlook
             {
                 mime.To.AddRange(recipients);
             }
-            mime.Subject = Subject;
+            MailMessage message = new MailMessage(mime) { Subject = Subject, Body = Read("Body") };
             if (DeliveryTime != DateTime.MinValue)
             {
-                mime.Date = DeliveryTime;
+                message.Date = DeliveryTime;
             }
-            mime.Body = new MimeKit.TextPart("plain") { Text = Read("Body") };
-            return new MailMessage(mime);
+            return message;
         }
 
         /// <summary>The item as the type of its message class.</summary>

@@ -97,25 +97,26 @@ namespace Aspose.Email.Outlook.Pst
         public void SplitInto(long partSize, string folder)
         {
             Directory.CreateDirectory(folder);
-            XDocument part = null;
+            XDocument part = NewPart();
             int partNumber = 0;
             foreach (XElement item in document.Root.Descendants("item").ToList())
             {
-                part = part ?? new XDocument(new XElement("store", document.Root.Attributes()));
                 XElement copy = Place(part, item);
                 if (SizeOf(part) > partSize && part.Root.Descendants("item").Count() > 1)
                 {
                     RemoveWithEmptyFolders(copy);
                     WritePart(part, ++partNumber, folder);
-                    part = new XDocument(new XElement("store", document.Root.Attributes()));
+                    part = NewPart();
                     Place(part, item);
                 }
                 ItemMoved?.Invoke(this, new ItemMovedEventArgs());
             }
-            if (part != null)
+            if (part.Root.HasElements)
             {
                 WritePart(part, ++partNumber, folder);
             }
+
+            XDocument NewPart() => new XDocument(new XElement("store", document.Root.Attributes()));
         }
 
         public void Dispose()

@@ -115,8 +115,9 @@ namespace Aspose.Email.Exchange
         public ExchangeFolderInfo CreateFolder(string parentFolderUri, string folderName)
         {
             RequireFolder(parentFolderUri);
-            Directory.CreateDirectory(Path.Combine(parentFolderUri, folderName));
-            return GetFolderInfo(Path.Combine(parentFolderUri, folderName));
+            string folderUri = Path.Combine(parentFolderUri, folderName);
+            Directory.CreateDirectory(folderUri);
+            return GetFolderInfo(folderUri);
         }
 
         public ExchangeFolderInfo[] ListSubFolders(string folderUri)

@@ -96,9 +96,8 @@ public sealed partial class ExportForm : Form
             using (PersonalStorage storage = PersonalStorage.Create(this.resultPath + ResourceStrings.DecodeString(2082513074) + DateTime.Now.ToLongTimeString().Replace(':', '-') + ResourceStrings.DecodeString(2082513227), FileFormatVersion.Unicode))
             {
                 storage.Store.ChangeDisplayName(ResourceStrings.DecodeString(2082513247));
-                // The folder is created as a predefined folder of the Appointments kind, though
-                // mail messages are added to it.
-                FolderInfo folder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082528815), StandardIpmFolder.Appointments);
+                // The messages go into a predefined folder of the Inbox kind.
+                FolderInfo folder = storage.CreatePredefinedFolder(ResourceStrings.DecodeString(2082528815), StandardIpmFolder.Inbox);
                 foreach (MapiMessage message in this.messages)
                 {
                     // The date filter compares calendar dates only and includes both ends. A

@@ -12,7 +12,7 @@ namespace Aspose.Email.Outlook.Pst
 {
     public enum FileFormatVersion { Unicode }
 
-    public enum StandardIpmFolder { Appointments, Contacts, Journal, Notes, Tasks }
+    public enum StandardIpmFolder { Inbox, Appointments, Contacts, Journal, Notes, Tasks }
 
     public delegate void StorageProcessedEventHandler(object sender, StorageProcessedEventArgs e);
 
@@ -169,6 +169,7 @@ namespace Aspose.Email.Outlook.Pst
         {
             switch (kind)
             {
+                case StandardIpmFolder.Inbox: return "IPF.Note";
                 case StandardIpmFolder.Appointments: return "IPF.Appointment";
                 case StandardIpmFolder.Contacts: return "IPF.Contact";
                 case StandardIpmFolder.Journal: return "IPF.Journal";

@@ -70,8 +70,10 @@ public class StorageJobTests
         Assert.Equal(DialogResult.OK, result);
         using (PersonalStorage store = Harness.OpenSingleStore(output))
         {
+            FolderInfo folder = store.RootFolder.EnumerateFolders().Single();
+            Assert.Equal("IPF.Note", folder.ContainerClass);
             Assert.Equal(new[] { "Lunch on Friday?", "", "Meeting notes", "Meeting notes", "Invoice 2024/17: due <March 31>" },
-                store.RootFolder.EnumerateFolders().Single().EnumerateMapiMessages().Select(m => m.Subject));
+                folder.EnumerateMapiMessages().Select(m => m.Subject));
         }
     }
 }

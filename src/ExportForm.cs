@@ -159,7 +159,7 @@ public sealed partial class ExportForm : Form
         {
             // Subjects longer than 25 characters are cut to their first 24. A subject of exactly
             // 25 characters is kept whole.
-            string fileName = (context.message.Subject.Length > 0x19) ? context.message.Subject.Substring(0, 0x18) : context.message.Subject;
+            string fileName = (context.message.Subject != null && context.message.Subject.Length > 0x19) ? context.message.Subject.Substring(0, 0x18) : context.message.Subject;
             if ((fileName == string.Empty) || (fileName == null))
             {
                 fileName = ResourceStrings.DecodeString(2082530789);

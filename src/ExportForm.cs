@@ -27,6 +27,7 @@ public sealed partial class ExportForm : Form
     private DateTime start;
     private DateTime end;
     private string searchFilter;
+    private bool saveFailed;
     private Thread _t;
     private Label lblCount;
     private Label lblStatusValue;
@@ -222,6 +223,8 @@ public sealed partial class ExportForm : Form
         }
         catch (Exception)
         {
+            // The export goes on with the next message; FinishProgress reports the failure.
+            this.saveFailed = true;
         }
     }
 
@@ -437,8 +440,9 @@ public sealed partial class ExportForm : Form
         // filter skipped messages, the steps never reach Maximum on their own.
         this.progressBar1.Value = this.progressBar1.Maximum;
         this.lblStatusValue.Text = ResourceStrings.DecodeString(2082513203);
-        // Setting DialogResult closes the form when it was shown with ShowDialog.
-        base.DialogResult = DialogResult.OK;
+        // Setting DialogResult closes the form when it was shown with ShowDialog. When a message
+        // could not be saved, the result is Abort, so the export is not reported as complete.
+        base.DialogResult = this.saveFailed ? DialogResult.Abort : DialogResult.OK;
     }
 
     private sealed partial class MessageFileNameContext

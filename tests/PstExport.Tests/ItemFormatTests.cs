@@ -111,4 +111,16 @@ public class ItemFormatTests
         string page = Path.Combine(output, Harness.Separator + "Re- Lunch on Friday-" + ResourceStrings.DecodeString(2082531295));
         Assert.Contains("<title>Re: Lunch on Friday?</title>", File.ReadAllText(page));
     }
+
+    [Fact]
+    public void MessagesListWithAMessageThatCannotBeSavedIsNotReportedAsComplete()
+    {
+        string output = Harness.NewFolder();
+        Directory.CreateDirectory(Path.Combine(output, Harness.Separator + "Re- Lunch on Friday-" + ResourceStrings.DecodeString(2082531295)));
+
+        DialogResult result = Harness.Run("messages=1", "format=2082522111", "naming=2082522329", "out=" + output, "folders=Sent Items,Projects", Harness.Sample);
+
+        Assert.Equal(DialogResult.Abort, result);
+        Assert.True(File.Exists(Path.Combine(output, Harness.Separator + "Project kickoff" + ResourceStrings.DecodeString(2082531295))));
+    }
 }

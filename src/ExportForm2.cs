@@ -1081,6 +1081,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                             MapiCalendar calendarItem = (MapiCalendar)message.ToMapiMessageItem();
                             System.IO.MemoryStream calendarStream = new System.IO.MemoryStream();
                             calendarItem.Save(calendarStream, Aspose.Email.Mail.AppointmentSaveFormat.Msg);
+                            calendarStream.Position = 0;
                             mailMessage = MailMessage.Load(calendarStream);
                         }
                         else
@@ -1090,6 +1091,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                 MapiContact contact = (MapiContact)message.ToMapiMessageItem();
                                 System.IO.MemoryStream contactStream = new System.IO.MemoryStream();
                                 contact.Save(contactStream, Aspose.Email.Outlook.ContactSaveFormat.Msg);
+                                contactStream.Position = 0;
                                 mailMessage = MailMessage.Load(contactStream);
                             }
                             else
@@ -1099,6 +1101,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                     MapiJournal journal = (MapiJournal)message.ToMapiMessageItem();
                                     System.IO.MemoryStream journalStream = new System.IO.MemoryStream();
                                     journal.Save(journalStream);
+                                    journalStream.Position = 0;
                                     mailMessage = MailMessage.Load(journalStream);
                                 }
                                 else
@@ -1108,6 +1111,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                         MapiNote note = (MapiNote)message.ToMapiMessageItem();
                                         System.IO.MemoryStream noteStream = new System.IO.MemoryStream();
                                         note.Save(noteStream, Aspose.Email.Outlook.NoteSaveFormat.Msg);
+                                        noteStream.Position = 0;
                                         mailMessage = MailMessage.Load(noteStream);
                                     }
                                     else

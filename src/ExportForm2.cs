@@ -633,7 +633,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                             // mailbox file, named after the store plus the current
                                             // time.
                                             string mboxPath = storeFolderPath + ResourceStrings.DecodeString(2082528044) + Path.GetFileNameWithoutExtension(storeNode.Name) + System.DateTime.Now.ToLongTimeString().Replace(ResourceStrings.DecodeString(2082528036), string.Empty).Replace(ResourceStrings.DecodeString(2082528044), string.Empty) + ResourceStrings.DecodeString(2082527493);
-                                            using (System.IO.FileStream mboxStream = new System.IO.FileStream(mboxPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite))
+                                            using (System.IO.FileStream mboxStream = new System.IO.FileStream(mboxPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                                             {
                                                 using (MboxrdStorageWriter mboxWriter = new MboxrdStorageWriter(mboxStream, false))
                                                 {
@@ -2134,7 +2134,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                 progressBar.Value = 0;
                                 statusLabel.Text = ResourceStrings.DecodeString(2082528093) + folderName + ResourceStrings.DecodeString(2082527984);
                             }));
-                            using (System.IO.FileStream mboxStream = new System.IO.FileStream(mboxPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite))
+                            using (System.IO.FileStream mboxStream = new System.IO.FileStream(mboxPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                             {
                                 using (MboxrdStorageWriter mboxWriter = new MboxrdStorageWriter(mboxStream, false))
                                 {

@@ -98,6 +98,10 @@ public class ItemFormatTests
         Assert.True(File.Exists(children + Harness.Separator + "Child" + mbox));
         Assert.Equal(2, Files(output, 2082536180).Length);
         Assert.True(File.Exists(storeFolder + ResourceStrings.DecodeString(2082528926) + Harness.Separator + "Ann" + ResourceStrings.DecodeString(2082528941)));
+
+        Harness.Run("format=2082522052", "out=" + output, "from=2024-01-02", "to=2024-01-02", store);
+
+        Assert.Single(Regex.Matches(File.ReadAllText(storeFolder + Harness.Separator + "Mail" + mbox), "^From ", RegexOptions.Multiline).Cast<Match>());
     }
 
     [Fact]

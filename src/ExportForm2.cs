@@ -1587,7 +1587,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                         + contact.ProfessionalInfo.OfficeLocation + separator + contact.PersonalInfo.Language + separator + contact.PersonalInfo.FreeBusyLocation + separator + contact.Body + separator
                         + contact.ElectronicAddresses.Email1.EmailAddress + separator + contact.ElectronicAddresses.Email2.EmailAddress + separator + contact.ElectronicAddresses.Email3.EmailAddress + separator
                         + contact.Telephones.PrimaryTelephoneNumber + separator + contact.Telephones.HomeTelephoneNumber + separator + contact.Telephones.Home2TelephoneNumber + separator
-                        + contact.Telephones.PrimaryTelephoneNumber + separator + contact.Telephones.PagerTelephoneNumber + separator + contact.ElectronicAddresses.BusinessFax.FaxNumber + separator
+                        + contact.Telephones.MobileTelephoneNumber + separator + contact.Telephones.PagerTelephoneNumber + separator + contact.ElectronicAddresses.BusinessFax.FaxNumber + separator
                         + contact.PhysicalAddresses.HomeAddress.Address + separator + contact.PhysicalAddresses.HomeAddress.Street + separator + contact.PhysicalAddresses.HomeAddress.PostOfficeBox + separator
                         + contact.PhysicalAddresses.HomeAddress.City + separator + contact.PhysicalAddresses.HomeAddress.StateOrProvince + separator + contact.PhysicalAddresses.HomeAddress.PostalCode + separator
                         + contact.PhysicalAddresses.HomeAddress.CountryCode + separator + contact.PersonalInfo.SpouseName + separator + contact.PersonalInfo.Children + separator

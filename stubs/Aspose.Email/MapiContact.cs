@@ -154,6 +154,8 @@ namespace Aspose.Email.Outlook
 
         public string Home2TelephoneNumber { get; set; }
 
+        public string MobileTelephoneNumber { get; set; }
+
         public string PagerTelephoneNumber { get; set; }
 
         public string CompanyMainTelephoneNumber { get; set; }

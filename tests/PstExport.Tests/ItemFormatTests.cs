@@ -54,6 +54,7 @@ public class ItemFormatTests
         Assert.Equal(ResourceStrings.DecodeString(2082528946), rows[0]);
         Assert.Equal(3, rows.Length);
         Assert.StartsWith("Alice" + separator + "Jane" + separator + "Martin" + separator + "Dr.", rows[1]);
+        Assert.Equal(new[] { "+1 555 0101", "+1 555 0102", "", "+1 555 0104" }, rows[1].Split(new[] { separator }, System.StringSplitOptions.None).Skip(16).Take(4));
         Assert.StartsWith("Bob" + separator + separator + "Stone", rows[2]);
         Assert.Equal(rows[1].Split(new[] { separator }, System.StringSplitOptions.None).Length, rows[2].Split(new[] { separator }, System.StringSplitOptions.None).Length);
     }

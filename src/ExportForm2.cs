@@ -2566,14 +2566,17 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                 {
                     ExchangeFolderInfo targetFolder = new ExchangeFolderInfo();
                     // The Calendar subfolders are listed again for every item. If several have the
-                    // matching name the last one wins, and if none does, targetFolder keeps its
-                    // empty default.
+                    // matching name the last one wins, and if none does, it is created.
                     foreach (ExchangeFolderInfo calendarSubFolder in client.ListSubFolders(client.MailboxInfo.CalendarUri))
                     {
                         if (calendarSubFolder.DisplayName == ResourceStrings.DecodeString(2082529318))
                         {
                             targetFolder = calendarSubFolder;
                         }
+                    }
+                    if (targetFolder.Uri == null)
+                    {
+                        targetFolder = client.CreateFolder(client.MailboxInfo.CalendarUri, ResourceStrings.DecodeString(2082529318));
                     }
                     MailMessage mailMessage = message.ToMailMessage(new MailConversionOptions { ConvertAsTnef = true });
                     client.AppendMessage(targetFolder.Uri, mailMessage);
@@ -2585,8 +2588,15 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                         }
                     }));
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    if (enableLogging)
+                    {
+                        using (System.IO.StreamWriter writer = new System.IO.StreamWriter(logFilePath, true))
+                        {
+                            writer.WriteLine(System.DateTime.Now + ResourceStrings.DecodeString(2082525804) + message.Subject + ResourceStrings.DecodeString(2082527708) + count + ResourceStrings.DecodeString(2082527731) + ex.Message);
+                        }
+                    }
                 }
                 count++;
             }

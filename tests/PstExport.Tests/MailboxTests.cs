@@ -52,7 +52,8 @@ public class MailboxTests
             "<folder DisplayName=\"" + ResourceStrings.DecodeString(2082528815) + "\">" + Harness.Items(1) + "</folder>"
             + "<folder DisplayName=\"" + ResourceStrings.DecodeString(2082528819) + "\">" + Harness.Items(2) + "</folder>"
             + "<folder DisplayName=\"Stickies\" ContainerClass=\"" + ResourceStrings.DecodeString(2082528874) + "\">" + Harness.Items(3) + "</folder>"
-            + "<folder DisplayName=\"People\" ContainerClass=\"" + ResourceStrings.DecodeString(2082528846) + "\"><item MessageClass=\"IPM.Contact\" NameInfo.DisplayName=\"Ann\" /></folder>");
+            + "<folder DisplayName=\"People\" ContainerClass=\"" + ResourceStrings.DecodeString(2082528846) + "\"><item MessageClass=\"IPM.Contact\" NameInfo.DisplayName=\"Ann\" /></folder>"
+            + "<folder DisplayName=\"Our " + ResourceStrings.DecodeString(2082529318) + "\">" + Harness.Items(2, "IPM.Appointment") + "</folder>");
 
         Harness.Run("format=2082521966", "server=" + server, "root=1", store);
 
@@ -60,6 +61,7 @@ public class MailboxTests
         Assert.Equal(2, Subjects(Path.Combine(Root(server), "Drafts")).Length);
         Assert.Equal(3, Subjects(Path.Combine(Root(server), "Notes")).Length);
         Assert.Contains("FN:Ann", File.ReadAllText(Directory.GetFiles(Path.Combine(Root(server), "Contacts"), "*.vcf").Single()));
+        Assert.Equal(2, Subjects(Path.Combine(Root(server), "Calendar", ResourceStrings.DecodeString(2082529318))).Length);
         Assert.Equal(new[] { "Calendar", "Contacts", "Deleted Items", "Drafts", "Inbox", "Journal", "Junk Email", "Notes", "Outbox", "Sent Items", "Tasks" },
             Directory.GetDirectories(Root(server)).Select(Path.GetFileName).OrderBy(name => name));
     }

@@ -81,7 +81,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
             logFilePath = logFilePath + ResourceStrings.DecodeString(2082528011) + System.DateTime.Now.ToLongTimeString().Replace(ResourceStrings.DecodeString(2082528036), string.Empty).Replace(ResourceStrings.DecodeString(2082528044), string.Empty) + ResourceStrings.DecodeString(2082528052);
         }
         // The handler is attached to a static event for each form created, so it stays registered
-        // after the form closes unless it is removed.
+        // after the form closes until Dispose removes it.
         System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged += new System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler(OnNetworkAvailabilityChanged);
     }
     public ExportForm2(Aspose.Email.Exchange.IEWSClient client, System.Windows.Forms.TreeView sourceTree, string format, bool mailboxRoot, string folderName, bool filterByDate, System.DateTime fromDate, System.DateTime toDate, bool logEnabled, string logFolder, bool contactsOnly, bool calendarOnly, string option, bool demoMode)
@@ -158,8 +158,9 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
             // time work continues.
             this.Invoke(new System.Windows.Forms.MethodInvoker(ShowPauseCaption));
             // This resumes the worker whether the pause came from losing the network or from the
-            // pause button, so a user pause is also lifted when the network returns.
-            workerThread.Resume();
+            // pause button, so a user pause is also lifted when the network returns. A worker that
+            // the user already resumed, or that has finished, is left as it is.
+            ResumeSuspendedWorker();
             if (enableLogging)
             {
                 using (System.IO.StreamWriter writer = new System.IO.StreamWriter(logFilePath, true))
@@ -172,8 +173,12 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         {
             this.Invoke(new System.Windows.Forms.MethodInvoker(ShowResumeCaption));
             // Losing the network suspends the worker, with the same effect as the pause button.
-            // The caption is switched first, so a later click on the button resumes it.
-            workerThread.Suspend();
+            // The caption is switched first, so a later click on the button resumes it. A worker
+            // that has finished cannot be suspended.
+            if (workerThread.IsAlive)
+            {
+                workerThread.Suspend();
+            }
             if (enableLogging)
             {
                 using (System.IO.StreamWriter writer = new System.IO.StreamWriter(logFilePath, true))
@@ -2612,15 +2617,19 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
     }
     private void OnCancelClick(object sender, System.EventArgs e)
     {
-        // Cancel acts only while the worker's state is exactly Running. After Pause or a network
-        // drop the worker is Suspended, and then this click does nothing. The log line and the
-        // form close also happen only inside this branch.
-        if (workerThread != null && workerThread.ThreadState == System.Threading.ThreadState.Running)
+        // Cancel acts while the worker is alive: running, paused, or waiting in Invoke for the UI
+        // thread. The log line and the form close also happen only inside this branch.
+        if (workerThread != null && workerThread.IsAlive)
         {
+            // A paused worker is resumed first, as a suspended thread cannot be aborted.
+            ResumeSuspendedWorker();
             // Abort raises ThreadAbortException inside the worker. The empty catch
             // (System.Exception) blocks throughout the export catch it, but the runtime rethrows
             // it at the end of each catch, so they do not keep the worker running.
             workerThread.Abort();
+            // The worker is waited for, so that its own last log lines are written before the
+            // cancel line, not at the same time into the same file.
+            workerThread.Join();
             if (enableLogging)
             {
                 using (System.IO.StreamWriter writer = new System.IO.StreamWriter(logFilePath, true))
@@ -2688,8 +2697,20 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
             }
         }
     }
+    /// <summary>
+    /// Resumes the worker when it is suspended or about to be. Resume throws for a worker in any
+    /// other state.
+    /// </summary>
+    private void ResumeSuspendedWorker()
+    {
+        if ((workerThread.ThreadState & (System.Threading.ThreadState.Suspended | System.Threading.ThreadState.SuspendRequested)) != 0)
+        {
+            workerThread.Resume();
+        }
+    }
     protected override void Dispose(bool disposing)
     {
+        System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged -= new System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler(OnNetworkAvailabilityChanged);
         if (disposing && (components != null))
         {
             components.Dispose();

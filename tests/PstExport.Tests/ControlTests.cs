@@ -9,39 +9,42 @@ public class ControlTests
     private const int CancelButton = 2082526019;
 
     [Fact]
-    public void PauseSuspendsTheWorkerCancelWhilePausedDoesNothingAndASecondClickResumes()
+    public void PauseSuspendsTheWorkerAndASecondClickResumes()
     {
-        string output = Harness.NewFolder();
         string log = Harness.NewFolder();
         string caption = null;
         ProgressBar bar = null;
         int valueWhenPaused = -1;
         int valueLater = -2;
-        DialogResult resultAfterCancel = DialogResult.Retry;
 
-        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + output, "log=" + log, Harness.BusyStore() }, 300,
+        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + Harness.NewFolder(), "log=" + log, Harness.BusyStore() }, 300,
             dialog => { Harness.Click(dialog, PauseButton); caption = dialog.Controls[ResourceStrings.DecodeString(PauseButton)].Text; },
             dialog => { bar = dialog.Controls.OfType<ProgressBar>().Single(); valueWhenPaused = bar.Value; },
-            dialog => { valueLater = bar.Value; Harness.Click(dialog, CancelButton); resultAfterCancel = dialog.DialogResult; },
-            dialog => Harness.Click(dialog, PauseButton),
+            dialog => { valueLater = bar.Value; Harness.Click(dialog, PauseButton); },
             dialog => { });
 
         Assert.Equal(ResourceStrings.DecodeString(2082525918), caption);
         Assert.Equal(valueWhenPaused, valueLater);
-        Assert.Equal(DialogResult.None, resultAfterCancel);
         Assert.Equal(DialogResult.OK, result);
         string logText = File.ReadAllText(Directory.GetFiles(log).Single());
         Assert.Contains(ResourceStrings.DecodeString(2082525895), logText);
         Assert.Contains(ResourceStrings.DecodeString(2082525921), logText);
     }
 
-    [Fact]
-    public void CancelWhileTheWorkerRunsAbortsLogsAndClosesWithAbort()
+    /// <summary>One click of Cancel, while the worker runs or is paused; a paused worker that the
+    /// click left alone is resumed afterwards, so the export then ends with OK.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CancelAbortsLogsAndClosesWithAbort(bool paused)
     {
         string log = Harness.NewFolder();
 
-        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + Harness.NewFolder(), "log=" + log, Harness.BusyStore() }, 10,
-            dialog => Harness.Click(dialog, CancelButton));
+        DialogResult result = Harness.Drive(new[] { "format=2082521805", "out=" + Harness.NewFolder(), "log=" + log, Harness.BusyStore() }, 100,
+            dialog => { if (paused) Harness.Click(dialog, PauseButton); },
+            dialog => Harness.Click(dialog, CancelButton),
+            dialog => { if (paused) Harness.Click(dialog, PauseButton); },
+            dialog => { });
 
         Assert.Equal(DialogResult.Abort, result);
         string logText = File.ReadAllText(Directory.GetFiles(log).Single());

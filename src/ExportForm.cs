@@ -335,6 +335,17 @@ public sealed partial class ExportForm : Form
         this._t.Start();
     }
 
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+        // A window closed before FinishProgress set the result, and not by Cancel, which has
+        // aborted the worker already, stops the worker, so it never calls Invoke on a closed form.
+        if (base.DialogResult != DialogResult.OK && base.DialogResult != DialogResult.Abort && (this._t.ThreadState & (ThreadState.AbortRequested | ThreadState.Stopped)) == 0)
+        {
+            this._t.Abort();
+        }
+        base.OnFormClosed(e);
+    }
+
     protected override void Dispose(bool disposing)
     {
         if (disposing && (this.components != null))

@@ -2708,6 +2708,17 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
             workerThread.Resume();
         }
     }
+    protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e)
+    {
+        // A window closed before the worker set the result stops a worker that is still alive, as
+        // Cancel does, so it never calls Invoke on a closed form.
+        if (DialogResult != System.Windows.Forms.DialogResult.OK && workerThread != null && workerThread.IsAlive)
+        {
+            ResumeSuspendedWorker();
+            workerThread.Abort();
+        }
+        base.OnFormClosed(e);
+    }
     protected override void Dispose(bool disposing)
     {
         System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged -= new System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler(OnNetworkAvailabilityChanged);

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -50,6 +52,27 @@ public class ControlTests
         string logText = File.ReadAllText(Directory.GetFiles(log).Single());
         Assert.Contains(ResourceStrings.DecodeString(2082525724), logText);
         Assert.DoesNotContain(ResourceStrings.DecodeString(2082527497), logText);
+    }
+
+    /// <summary>The worker, stopped when the window closes, disposes the new store with what it
+    /// holds so far; a worker left running would wait for the closed window instead.</summary>
+    [Theory]
+    [InlineData("messages=1")]
+    [InlineData("messages=0")]
+    public void ClosingTheWindowStopsTheWorker(string messages)
+    {
+        string output = Harness.NewFolder();
+
+        DialogResult result = Harness.Drive(new[] { messages, "format=2082521805", "out=" + output, Harness.BusyStore() }, 100, dialog => dialog.Close());
+
+        Assert.Equal(DialogResult.Cancel, result);
+        int items = 0;
+        for (int wait = 0; wait < 50 && items == 0; wait++)
+        {
+            Thread.Sleep(100);
+            items = Regex.Matches(File.ReadAllText(Directory.GetFiles(output).Single()), "<item ").Count;
+        }
+        Assert.InRange(items, 1, 4999);
     }
 
     [Fact]

@@ -1488,7 +1488,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         {
             this.Invoke(new System.Windows.Forms.MethodInvoker(delegate
             {
-                progressBar.Maximum += folder.ContentCount;
+                progressBar.Maximum = isDemo && folder.ContentCount > 25 ? 25 : folder.ContentCount;
             }));
             foreach (MapiMessage message in folder.EnumerateMapiMessages())
             {
@@ -1648,7 +1648,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         {
             this.Invoke(new System.Windows.Forms.MethodInvoker(delegate
             {
-                progressBar.Maximum += folder.ContentCount;
+                progressBar.Maximum = isDemo && folder.ContentCount > 25 ? 25 : folder.ContentCount;
             }));
             foreach (MapiMessage message in folder.EnumerateMapiMessages())
             {

@@ -212,9 +212,7 @@ public sealed partial class ExportForm : Form
             }
             else if (this.searchFilter == ResourceStrings.DecodeString(2082522418))
             {
-                // Unlike the other sender-based patterns, this one joins senderName and fileName
-                // with no separator.
-                this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + senderName + fileName).Replace(':', '-'), this.saveasFormat);
+                this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + senderName + ResourceStrings.DecodeString(2082528684) + fileName).Replace(':', '-'), this.saveasFormat);
             }
             else
             {

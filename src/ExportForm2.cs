@@ -2286,7 +2286,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         }
         else if (namingPattern == ResourceStrings.DecodeString(2082522418))
         {
-            SaveMessageAs(message, directory + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + ToFileNamePart(message.SentRepresentingName) + subject).Replace(':', '-'), exportFormat);
+            SaveMessageAs(message, directory + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + ToFileNamePart(message.SentRepresentingName) + ResourceStrings.DecodeString(2082528684) + subject).Replace(':', '-'), exportFormat);
         }
         else
         {

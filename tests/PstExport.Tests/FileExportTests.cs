@@ -69,7 +69,7 @@ public class FileExportTests
     [InlineData(2082522446, "Alice Martin[s]Quarterly report[a][t][b]")]
     [InlineData(2082522474, "Alice Martin[s]Quarterly report[a][d][b]")]
     [InlineData(2082522390, "[a][t][c]Alice Martin[s]Quarterly report")]
-    [InlineData(2082522418, "[a][d][c]Alice MartinQuarterly report")]
+    [InlineData(2082522418, "[a][d][c]Alice Martin[s]Quarterly report")]
     [InlineData(1, "Quarterly report[a][t][b]")]
     public void EachNamingPatternNamesTheFileAsItsBranchSays(int naming, string pattern)
     {

@@ -1377,8 +1377,18 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    // Without its mailbox folder, none of this folder's items or children can be
+                    // placed: the cause is logged and the folder is skipped.
+                    if (enableLogging)
+                    {
+                        using (System.IO.StreamWriter writer = new System.IO.StreamWriter(logFilePath, true))
+                        {
+                            writer.WriteLine(System.DateTime.Now + ResourceStrings.DecodeString(2082527618) + folderName + ResourceStrings.DecodeString(2082527731) + ex.Message);
+                        }
+                    }
+                    return;
                 }
                 this.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                 {

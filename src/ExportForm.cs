@@ -28,7 +28,7 @@ public sealed partial class ExportForm : Form
     private DateTime end;
     private string searchFilter;
     private bool saveFailed;
-    private Thread _t;
+    private Thread workerThread;
     private Label lblCount;
     private Label lblStatusValue;
     private Label lblLocationValue;
@@ -320,7 +320,7 @@ public sealed partial class ExportForm : Form
     {
         // Abort stops the worker thread wherever it is. A data file or server folder may hold only
         // part of the export.
-        this._t.Abort();
+        this.workerThread.Abort();
         MessageBox.Show(ResourceStrings.DecodeString(2082513263), ResourceStrings.DecodeString(2082533156), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         base.Close();
     }
@@ -329,17 +329,17 @@ public sealed partial class ExportForm : Form
     {
         // The export starts on Load, when the window handle exists, so the worker's Invoke calls
         // have a target.
-        this._t = new Thread(new ThreadStart(this.SaveMessages));
-        this._t.Start();
+        this.workerThread = new Thread(new ThreadStart(this.SaveMessages));
+        this.workerThread.Start();
     }
 
     protected override void OnFormClosed(FormClosedEventArgs e)
     {
         // A window closed before FinishProgress set the result, and not by Cancel, which has
         // aborted the worker already, stops the worker, so it never calls Invoke on a closed form.
-        if (base.DialogResult != DialogResult.OK && base.DialogResult != DialogResult.Abort && (this._t.ThreadState & (ThreadState.AbortRequested | ThreadState.Stopped)) == 0)
+        if (base.DialogResult != DialogResult.OK && base.DialogResult != DialogResult.Abort && (this.workerThread.ThreadState & (ThreadState.AbortRequested | ThreadState.Stopped)) == 0)
         {
-            this._t.Abort();
+            this.workerThread.Abort();
         }
         base.OnFormClosed(e);
     }

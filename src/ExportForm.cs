@@ -23,10 +23,10 @@ public sealed partial class ExportForm : Form
     private List<MapiMessage> messages;
     private string resultPath;
     private string saveasFormat;
-    private bool Selected_DateGroupBy;
+    private bool useDateFilter;
     private DateTime start;
     private DateTime end;
-    private string searchFilter;
+    private string namingPattern;
     private bool saveFailed;
     private Thread workerThread;
     private Label lblCount;
@@ -41,14 +41,14 @@ public sealed partial class ExportForm : Form
     /// This constructor leaves client null, so it suits only formats that do not append to a
     /// server.
     /// </summary>
-    public ExportForm(List<MapiMessage> messages, string query, string resultPath, string saveasFormat, bool Selected_DateGroupBy, DateTime start, DateTime end)
+    public ExportForm(List<MapiMessage> messages, string pattern, string resultPath, string saveasFormat, bool filterByDate, DateTime start, DateTime end)
     {
         this.InitializeComponent();
         this.messages = messages;
         this.resultPath = resultPath;
-        this.searchFilter = query;
+        this.namingPattern = pattern;
         this.saveasFormat = saveasFormat;
-        this.Selected_DateGroupBy = Selected_DateGroupBy;
+        this.useDateFilter = filterByDate;
         this.start = start;
         this.end = end;
     }
@@ -57,15 +57,15 @@ public sealed partial class ExportForm : Form
     /// This constructor is needed when exporting to a server folder, because that path calls
     /// GetClient on every message.
     /// </summary>
-    public ExportForm(IEWSClient client, List<MapiMessage> messages, string query, string resultPath, string saveasFormat, bool Selected_DateGroupBy, DateTime start, DateTime end)
+    public ExportForm(IEWSClient client, List<MapiMessage> messages, string pattern, string resultPath, string saveasFormat, bool filterByDate, DateTime start, DateTime end)
     {
         this.InitializeComponent();
         this.SetClient(client);
         this.messages = messages;
         this.resultPath = resultPath;
-        this.searchFilter = query;
+        this.namingPattern = pattern;
         this.saveasFormat = saveasFormat;
-        this.Selected_DateGroupBy = Selected_DateGroupBy;
+        this.useDateFilter = filterByDate;
         this.start = start;
         this.end = end;
     }
@@ -104,7 +104,7 @@ public sealed partial class ExportForm : Form
                     // The date filter compares calendar dates only and includes both ends. A
                     // message delivered late on the end date is kept; one on the day after is
                     // skipped. Skipped messages do not step the bar.
-                    if (Selected_DateGroupBy && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
+                    if (useDateFilter && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
                     {
                         continue;
                     }
@@ -124,7 +124,7 @@ public sealed partial class ExportForm : Form
             }
             foreach (MapiMessage message in this.messages)
             {
-                if (Selected_DateGroupBy && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
+                if (useDateFilter && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
                 {
                     continue;
                 }
@@ -138,7 +138,7 @@ public sealed partial class ExportForm : Form
         {
             foreach (MapiMessage message in this.messages)
             {
-                if (Selected_DateGroupBy && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
+                if (useDateFilter && (!(message.DeliveryTime.Date >= start.Date) || !(message.DeliveryTime.Date <= end.Date)))
                 {
                     continue;
                 }
@@ -179,38 +179,38 @@ public sealed partial class ExportForm : Form
             {
                 senderName = senderName.Replace(oldChar, '-');
             }
-            if (this.searchFilter == ResourceStrings.DecodeString(2082522329))
+            if (this.namingPattern == ResourceStrings.DecodeString(2082522329))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + fileName, this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522347))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522347))
             {
                 // The colon replacement covers only the assembled name, not resultPath, so a drive
                 // colon in the target directory survives. Colons from the formatted delivery time
                 // become dashes.
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (fileName + ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082530059)).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522252))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522252))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (fileName + ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528669)).Replace('/', '-') + ResourceStrings.DecodeString(2082530059)).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522285))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522285))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + fileName).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522446))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522446))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (senderName + ResourceStrings.DecodeString(2082528684) + fileName + ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528669)).Replace('/', '-') + ResourceStrings.DecodeString(2082530059)).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522474))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522474))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (senderName + ResourceStrings.DecodeString(2082528684) + fileName + ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082530059)).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522390))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522390))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528669)).Replace('/', '-') + ResourceStrings.DecodeString(2082528677) + senderName + ResourceStrings.DecodeString(2082528684) + fileName).Replace(':', '-'), this.saveasFormat);
             }
-            else if (this.searchFilter == ResourceStrings.DecodeString(2082522418))
+            else if (this.namingPattern == ResourceStrings.DecodeString(2082522418))
             {
                 this.SaveMessage(context.message, this.resultPath + ResourceStrings.DecodeString(2082528044) + (ResourceStrings.DecodeString(2082530052) + context.message.DeliveryTime.ToString(ResourceStrings.DecodeString(2082528661)).Substring(0, 10) + ResourceStrings.DecodeString(2082528677) + senderName + ResourceStrings.DecodeString(2082528684) + fileName).Replace(':', '-'), this.saveasFormat);
             }

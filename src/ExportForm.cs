@@ -230,22 +230,22 @@ public sealed partial class ExportForm : Form
     {
         // Every file format starts from the same converted MailMessage. Only the extension and
         // save options differ per branch.
-        MailMessage message2 = message.ToMailMessage(new MailConversionOptions { ConvertAsTnef = true });
+        MailMessage mailMessage = message.ToMailMessage(new MailConversionOptions { ConvertAsTnef = true });
         if (format == ResourceStrings.DecodeString(2082522084))
         {
-            message2.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082528692), ResourceStrings.DecodeString(2082528692)), new EmlSaveOptions(MailMessageSaveType.EmlxFormat));
+            mailMessage.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082528692), ResourceStrings.DecodeString(2082528692)), new EmlSaveOptions(MailMessageSaveType.EmlxFormat));
         }
         else if (format == ResourceStrings.DecodeString(2082522078))
         {
-            message2.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082536039), ResourceStrings.DecodeString(2082536039)), SaveOptions.DefaultEml);
+            mailMessage.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082536039), ResourceStrings.DecodeString(2082536039)), SaveOptions.DefaultEml);
         }
         else if (format == ResourceStrings.DecodeString(2082522111))
         {
-            message2.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082531295), ResourceStrings.DecodeString(2082531295)), SaveOptions.DefaultHtml);
+            mailMessage.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082531295), ResourceStrings.DecodeString(2082531295)), SaveOptions.DefaultHtml);
         }
         else if (format == ResourceStrings.DecodeString(2082521988))
         {
-            message2.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082535971), ResourceStrings.DecodeString(2082535971)), SaveOptions.DefaultMhtml);
+            mailMessage.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082535971), ResourceStrings.DecodeString(2082535971)), SaveOptions.DefaultMhtml);
         }
         else if (format == ResourceStrings.DecodeString(2082522020))
         {
@@ -254,14 +254,14 @@ public sealed partial class ExportForm : Form
             using (FileStream stream = new FileStream(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082531269), ResourceStrings.DecodeString(2082531269)), FileMode.Create))
             using (StreamWriter writer = new StreamWriter(stream))
             {
-                writer.Write(message2.Body);
+                writer.Write(mailMessage.Body);
                 writer.Flush();
             }
         }
         else
         {
             // Any unrecognized format falls back to the same output as the branch above.
-            message2.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082536039), ResourceStrings.DecodeString(2082536039)), SaveOptions.DefaultEml);
+            mailMessage.Save(this.GetUniqueFileName(filename + ResourceStrings.DecodeString(2082536039), ResourceStrings.DecodeString(2082536039)), SaveOptions.DefaultEml);
         }
     }
 
@@ -271,7 +271,6 @@ public sealed partial class ExportForm : Form
     /// </summary>
     private string GetUniqueFileName(string inputPath, string filterOption)
     {
-        string str;
         if (File.Exists(inputPath))
         {
             string directoryName = Path.GetDirectoryName(inputPath);
@@ -287,33 +286,31 @@ public sealed partial class ExportForm : Form
             {
                 extension = filterOption;
             }
-            int num = 0;
+            int counter = 0;
             Regex regex = new Regex(ResourceStrings.DecodeString(2082535990));
             Match match = regex.Match(fileNameWithoutExtension);
-            string str5 = ResourceStrings.DecodeString(2082529759);
+            string suffix = ResourceStrings.DecodeString(2082529759);
             // When the regex finds a number already in the name, counting resumes after it and the
             // old numbered part is removed from the name. For example, a captured 3 makes the
-            // first candidate use 4. With no match, counting starts at 1, and str5 supplies extra
+            // first candidate use 4. With no match, counting starts at 1, and suffix supplies extra
             // text for the format.
             if (match.Success)
             {
-                str5 = string.Empty;
-                string str7 = match.Groups[1].Captures[0].Value;
+                suffix = string.Empty;
+                string number = match.Groups[1].Captures[0].Value;
                 // int.Parse throws if the captured text overflows Int32.
-                num = int.Parse(str7);
-                fileNameWithoutExtension = fileNameWithoutExtension.Replace(ResourceStrings.DecodeString(2082536130) + str7 + ResourceStrings.DecodeString(2082530059), string.Empty);
+                counter = int.Parse(number);
+                fileNameWithoutExtension = fileNameWithoutExtension.Replace(ResourceStrings.DecodeString(2082536130) + number + ResourceStrings.DecodeString(2082530059), string.Empty);
             }
             // Each pass re-checks the disk, so the loop ends at the first unused number.
             do
             {
-                num++;
-                string[] args = new string[] { fileNameWithoutExtension, num.ToString(), extension, str5 };
-                inputPath = Path.Combine(directoryName, string.Format(ResourceStrings.DecodeString(2082536138), args));
+                counter++;
+                inputPath = Path.Combine(directoryName, string.Format(ResourceStrings.DecodeString(2082536138), fileNameWithoutExtension, counter.ToString(), extension, suffix));
             }
             while (File.Exists(inputPath));
         }
-        str = inputPath;
-        return str;
+        return inputPath;
     }
 
     private void button1_Click(object sender, EventArgs e)

@@ -477,7 +477,6 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                                 // login: the dialog is shown and IsCancelled is set. An exception
                                 // in the block does the same.
                                 ExchangeFolderInfo rootFolder = GetExchangeClient().GetFolderInfo(ResourceStrings.DecodeString(2082527584));
-                                ExchangeFolderInfo listFolder = new ExchangeFolderInfo();
                                 if (rootFolder != null)
                                 {
                                     foreach (System.Windows.Forms.TreeNode listNode in folderTree.Nodes[0].Nodes)
@@ -1717,7 +1716,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
                 }));
                 // The tests run in order: exact-name matches come before the Contains checks, so a
                 // name that passes an earlier test never reaches a later one. For example, a name
-                // matched exactly at 1543 is never tested with Contains.
+                // matched exactly is never tested with Contains.
                 if (folderName == ResourceStrings.DecodeString(2082528898))
                 {
                     targetFolder = outputStorage.RootFolder.GetSubFolder(folderName);

@@ -1495,10 +1495,6 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         // Empty folders skip the loop, but the directory has already been created above.
         if (folder.ContentCount > 0)
         {
-            this.Invoke(new System.Windows.Forms.MethodInvoker(delegate
-            {
-                progressBar.Maximum = isDemo && folder.ContentCount > 25 ? 25 : folder.ContentCount;
-            }));
             foreach (MapiMessage message in folder.EnumerateMapiMessages())
             {
                 try
@@ -1655,10 +1651,6 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
         }));
         if (folder.ContentCount > 0)
         {
-            this.Invoke(new System.Windows.Forms.MethodInvoker(delegate
-            {
-                progressBar.Maximum = isDemo && folder.ContentCount > 25 ? 25 : folder.ContentCount;
-            }));
             foreach (MapiMessage message in folder.EnumerateMapiMessages())
             {
                 try

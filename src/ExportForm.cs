@@ -451,7 +451,7 @@ public sealed partial class ExportForm : Form
         base.DialogResult = this.saveFailed ? DialogResult.Abort : DialogResult.OK;
     }
 
-    private sealed partial class MessageFileNameContext
+    private sealed class MessageFileNameContext
     {
         public ExportForm parent;
         public MapiMessage message;

@@ -2885,7 +2885,7 @@ public sealed partial class ExportForm2 : System.Windows.Forms.Form
     {
         progressBar.Value = 0;
     }
-    private sealed partial class NodeExportContext
+    private sealed class NodeExportContext
     {
         /// <summary>
         /// Node and Form are set before the callback is handed to Invoke. The callback reads them

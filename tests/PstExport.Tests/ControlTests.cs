@@ -72,7 +72,7 @@ public class ControlTests
             Thread.Sleep(100);
             items = Regex.Matches(File.ReadAllText(Directory.GetFiles(output).Single()), "<item ").Count;
         }
-        Assert.InRange(items, 1, 4999);
+        Assert.InRange(items, 1, 19999);
     }
 
     [Fact]

@@ -67,7 +67,7 @@ internal static class Harness
     /// <summary>A store with enough folders to keep the worker busy for a while.</summary>
     public static string BusyStore()
     {
-        return WriteStore(NewFolder(), "busy", string.Concat(Enumerable.Range(1, 200).Select(i => "<folder DisplayName=\"F" + i + "\">" + Items(25) + "</folder>")));
+        return WriteStore(NewFolder(), "busy", string.Concat(Enumerable.Range(1, 800).Select(i => "<folder DisplayName=\"F" + i + "\">" + Items(25) + "</folder>")));
     }
 
     public static PersonalStorage OpenSingleStore(string folder)
